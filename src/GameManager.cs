@@ -3,7 +3,6 @@ namespace ZaldaTix.RollyBalls {
 	using UnityEngine;
 	using UnityEngine.UI;
 	using UnityEngine.SceneManagement;
-    using P2T;
     using UnityEngine.EventSystems;
 
 
