@@ -339,10 +339,10 @@ namespace ZaldaTix.RollyBalls {
 						// From level 6 on, balls take a random material from indices 0 to 4, so
 						// ballMaterials needs at least five entries.
 						int randomIndex = this.activeLevel.LevelNumber > 5 ? Random.Range (0, 5) : 0;
-						if (ballCount > this.startingBalls) {
-							// Balls beyond startingBalls are banded by increment. With
-							// startingBalls 15 and an increment of 15, balls 16 to 29 get index 1
-							// and ball 30 gets index 2, wrapping at the list length. The division
+						if (ballCount >= this.startingBalls) {
+							// Balls beyond startingBalls are banded by increment. ballCount counts
+							// from 0: with startingBalls 15 and an increment of 15, balls 15 to 29
+							// get index 1 and balls 30 to 44 index 2, wrapping at the list length. The division
 							// is integer division, done before FloorToInt.
 							randomIndex = (1 + Mathf.FloorToInt ((ballCount - this.startingBalls) / this.numBallsToIncrease)) % this.ballMaterials.Count;
 						}
@@ -361,8 +361,7 @@ namespace ZaldaTix.RollyBalls {
 			this.numBallsOut++;
 			
 			SetBallsLeftText ();
-			// Each ball that leaves adds the level number to the score, not 1.
-			IncScore (this.activeLevel.LevelNumber);
+			IncScore (1);
 			ShowFloatingScoreIncText (sphere.transform.position);
 
 			// The world y of the slot for the next object down, which the ball falls towards.
@@ -566,9 +565,9 @@ namespace ZaldaTix.RollyBalls {
 
 			// Create the container object
 			this.activeLevelContainer = new GameObject ("level-container");
-			// Puts the active object at world y 3. Object i sits at local -i * space, so its world
-			// y is (objectIndex - i) * space + 3.
-			this.activeLevelContainer.transform.position = new Vector3 (0, (activeObjectIndex * this.spaceBetweenLevelObjects) + 3, 0);
+			// Puts the active object at world y 0, where the transition in Update leaves it. Object i
+			// sits at local -i * space, so its world y is (objectIndex - i) * space.
+			this.activeLevelContainer.transform.position = new Vector3 (0, (activeObjectIndex * this.spaceBetweenLevelObjects), 0);
 
 			// Create the cylinder object
 			GameObject cylinderContainer = GameObject.Instantiate (this.cylinderPrefab, this.activeLevelContainer.transform, false);
