@@ -113,6 +113,8 @@ namespace ZaldaTix.RollyBalls.Host {
 			}
 			EventSystem.current.SetSelectedGameObject (button);
 			GameScene.Clicks[name] ();
+			// A scene load takes effect at the end of the first frame; the second runs its Start
+			Engine.Step (Frame);
 			Engine.Step (Frame);
 		}
 

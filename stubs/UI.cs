@@ -69,13 +69,14 @@ namespace UnityEngine.SceneManagement {
 
 		/// <summary>
 		/// A load takes effect at the end of the frame: every object is destroyed and the scene is
-		/// built anew.
+		/// built anew, with its own (blank) skybox.
 		/// </summary>
 		internal static void EndFrame () {
 			if (loadingIndex < 0) {
 				return;
 			}
 			Engine.Quit ();
+			RenderSettings.skybox = null;
 			activeIndex = loadingIndex;
 			loadingIndex = -1;
 			builders[activeIndex] ();
