@@ -2,6 +2,7 @@ namespace ZaldaTix.RollyBalls.Host {
 	using System;
 	using System.Globalization;
 	using System.IO;
+	using System.Reflection;
 	using System.Text;
 	using UnityEngine;
 	using UnityEngine.EventSystems;
@@ -125,6 +126,7 @@ namespace ZaldaTix.RollyBalls.Host {
 			StringBuilder status = new StringBuilder ("[Game] ");
 			status.Append (Text ("LevelText") + " | " + Text ("ScoreText") + " | " + Text ("BallsLeftText"));
 			status.Append (" | " + Text ("TimeText") + " slider " + GameScene.Named["TimeSlider"].GetComponent<Slider> ().value.ToString ("0.00", CultureInfo.InvariantCulture));
+			status.Append (" | object " + typeof (GameManager).GetField ("activeLevelObjIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue (Game ()));
 			status.Append (" | notches ");
 			foreach (LevelNotch notch in GameScene.Named["LevelNotches"].GetComponentsInChildren<LevelNotch> ()) {
 				status.Append (notch.active.activeSelf ? "●" : notch.completed.activeSelf ? "✓" : "○");

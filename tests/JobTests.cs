@@ -14,7 +14,7 @@ namespace ZaldaTix.RollyBalls.Tests {
 		[Fact]
 		public void StartBuildsLevelOneWithItsBallsOnTheFirstObject () {
 			Play.Start ();
-			Assert.StartsWith ("[Game] 关卡 1 | SCORE: 0 | BALLS LEFT: 15 | 89s slider 1.00 | notches ●○○ | z 0.0", Program.Status ());
+			Assert.StartsWith ("[Game] 关卡 1 | SCORE: 0 | BALLS LEFT: 15 | 89s slider 1.00 | object 0 | notches ●○○ | z 0.0", Program.Status ());
 			Assert.Equal (90, Play.Game.TotalTime);
 			List<Transform> objects = Play.Objects ();
 			Assert.Equal (new float[] { 0, 90, 90 }, objects.Select (o => o.localEulerAngles.x));
@@ -74,7 +74,7 @@ namespace ZaldaTix.RollyBalls.Tests {
 			Program.Out (15);
 			Program.Wait (0.6f);
 			Assert.Contains ("BALLS LEFT: 15 | ", Program.Status ());
-			Assert.Contains ("notches ✓●○", Program.Status ());
+			Assert.Contains ("object 1 | notches ✓●○", Program.Status ());
 			Assert.Equal (15, Play.Balls ().Count);
 			Program.Wait (1);
 			List<Transform> objects = Play.Objects ();
@@ -132,7 +132,7 @@ namespace ZaldaTix.RollyBalls.Tests {
 			int ads = ADInterface.Instance.Events.Count;
 			Program.Click ("Pause");
 			Program.Click ("PauseRetry");
-			Assert.StartsWith ("[Game] 关卡 1 | SCORE: 17 | BALLS LEFT: 15 | 89s slider 1.00 | notches ●○○ | z 0.0", Program.Status ());
+			Assert.StartsWith ("[Game] 关卡 1 | SCORE: 17 | BALLS LEFT: 15 | 89s slider 1.00 | object 0 | notches ●○○ | z 0.0", Program.Status ());
 			Assert.Equal (ads, ADInterface.Instance.Events.Count);
 			Program.Wait (91);
 			Program.Click ("RetryButton");
@@ -157,7 +157,7 @@ namespace ZaldaTix.RollyBalls.Tests {
 			Program.Out (3);
 			Program.Wait (1);
 			Play.Start (folder);
-			Assert.Contains ("SCORE: 18 | BALLS LEFT: 12 | 89s slider 1.00 | notches ✓●○", Program.Status ());
+			Assert.Contains ("SCORE: 18 | BALLS LEFT: 12 | 89s slider 1.00 | object 1 | notches ✓●○", Program.Status ());
 			Assert.Equal (12, Play.Balls ().Count);
 			Assert.Equal (0, Play.Game.ActiveMainLevelObject.transform.position.y, 3);
 		}
