@@ -39,7 +39,8 @@ namespace ZaldaTix.RollyBalls.Host {
 		/// Loads the Game scene, saving into dataFolder, and runs its first frame.
 		/// </summary>
 		public static void Start (string dataFolder) {
-			Application.persistentDataPath = dataFolder;
+			// As Unity's, the folder exists
+			Application.persistentDataPath = Directory.CreateDirectory (dataFolder).FullName;
 			GameScene.Register ();
 			SceneManager.LoadScene ("Game");
 			Engine.Step (Frame);
