@@ -488,6 +488,11 @@ namespace ZaldaTix.RollyBalls {
 			// the pool first.
 			this.spherePool.ReturnAllObjectsToPool ();
 			this.activeSpheres.Clear ();
+			// The wall pieces' meshes are made at runtime, and destroying their objects leaves them
+			// in memory.
+			foreach (MeshFilter meshFilter in this.activeLevelContainer.GetComponentsInChildren<MeshFilter> ()) {
+				Destroy (meshFilter.mesh);
+			}
 			Destroy (this.activeLevelContainer);
 			this.activeLevelContainer = null;
 			this.activeLevelObjs.Clear ();

@@ -90,7 +90,11 @@ namespace ZaldaTix.RollyBalls.Tests {
 			float timeLeft = Play.Game.LimitTime;
 			Program.Wait (1);
 			Assert.Equal (timeLeft, Play.Game.LimitTime);
+			Mesh wall = Play.Objects ()[0].gameObject.GetComponentsInChildren<MeshFilter> ()[0].mesh;
 			Program.Click ("Next");
+			List<Vector3> vertices = new List<Vector3> ();
+			wall.GetVertices (vertices);
+			Assert.Empty (vertices);
 			Assert.StartsWith ("[Game] 关卡 2 | SCORE: 45 | BALLS LEFT: 15 | 34s", Program.Status ());
 			Assert.Contains ("notches ●○ | z 0.0 | skybox-", Program.Status ());
 			Assert.Equal (35, Play.Game.TotalTime);
