@@ -743,7 +743,7 @@ namespace ZaldaTix.RollyBalls {
 		}
 
 		private void CreateCircleStraightWalls (LevelData levelData, GameObject parentObj, List<bool> removedWalls, float distance1, float distance2) {
-			// Checks to make sure there are straigh walls that need to be made
+			// Checks to make sure there are straight walls that need to be made
 			if (levelData.NumStraightWalls == 0) {
 				return;
 			}
@@ -808,7 +808,7 @@ namespace ZaldaTix.RollyBalls {
 							Vector2 p1 = start + new Vector2 (x * interval, y * -interval);
 							Vector2 p2 = start + new Vector2 (x * interval, (y + 1) * -interval);
 
-							SetupSqaureVertWall (levelObjects.mainLevelObject, p1, p2);
+							SetupSquareVertWall (levelObjects.mainLevelObject, p1, p2);
 						}
 					}
 
@@ -817,7 +817,7 @@ namespace ZaldaTix.RollyBalls {
 						Vector2 p1 = start + new Vector2 ((x + 1) * interval, y * -interval);
 						Vector2 p2 = start + new Vector2 ((x + 1) * interval, (y + 1) * -interval);
 
-						SetupSqaureVertWall (levelObjects.mainLevelObject, p1, p2);
+						SetupSquareVertWall (levelObjects.mainLevelObject, p1, p2);
 					}
 
 					// Horizontal walls are only drawn outside the middle of the grid
@@ -829,7 +829,7 @@ namespace ZaldaTix.RollyBalls {
 							Vector2 p1 = start + new Vector2 (x * interval, y * -interval);
 							Vector2 p2 = start + new Vector2 ((x + 1) * interval, y * -interval);
 
-							SetupSqaureHorWall (levelObjects.mainLevelObject, p1, p2);
+							SetupSquareHorWall (levelObjects.mainLevelObject, p1, p2);
 						}
 					}
 
@@ -838,7 +838,7 @@ namespace ZaldaTix.RollyBalls {
 						Vector2 p1 = start + new Vector2 (x * interval, (y + 1) * -interval);
 						Vector2 p2 = start + new Vector2 ((x + 1) * interval, (y + 1) * -interval);
 
-						SetupSqaureHorWall (levelObjects.mainLevelObject, p1, p2);
+						SetupSquareHorWall (levelObjects.mainLevelObject, p1, p2);
 					}
 				}
 			}
@@ -848,7 +848,7 @@ namespace ZaldaTix.RollyBalls {
 			outsideColliderSize = diagonalSize;
 		}
 
-		private void SetupSqaureVertWall (GameObject parentObj, Vector2 p1, Vector2 p2) {
+		private void SetupSquareVertWall (GameObject parentObj, Vector2 p1, Vector2 p2) {
 			// Each end is pushed out by wallThickness so walls meeting at a grid point overlap.
 			Vector2 p1_1 = p1 + new Vector2 (-this.wallThickness, this.wallThickness);
 			Vector2 p1_2 = p1 + new Vector2 (this.wallThickness, this.wallThickness);
@@ -868,7 +868,7 @@ namespace ZaldaTix.RollyBalls {
 			SetupWallPieceMesh (CreateWallPieceMesh (parentObj), c1, c2, c3, c4, c5, c6, c7, c8);
 		}
 
-		private void SetupSqaureHorWall (GameObject parentObj, Vector2 p1, Vector2 p2) {
+		private void SetupSquareHorWall (GameObject parentObj, Vector2 p1, Vector2 p2) {
 			Vector2 p1_1 = p1 + new Vector2 (-this.wallThickness, this.wallThickness);
 			Vector2 p1_2 = p1 + new Vector2 (-this.wallThickness, -this.wallThickness);
 			Vector2 p1_3 = p2 + new Vector2 (this.wallThickness, this.wallThickness);
@@ -1087,7 +1087,7 @@ namespace ZaldaTix.RollyBalls {
 			mesh.SetTriangles (triangles, 0);
 			mesh.RecalculateNormals ();
 			
-			// Set the mesh collier to the mesh
+			// Set the mesh collider to the mesh
 			MeshCollider meshCollider = wallPieceObj.AddComponent<MeshCollider>();
 			meshCollider.convex = true;
 		}
