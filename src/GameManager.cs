@@ -276,7 +276,7 @@ namespace ZaldaTix.RollyBalls {
 		}
 
 		private Vector2 GetMouseVector () {
-			Vector2 dir = (Vector2)Input.mousePosition;
+			Vector2 dir = Input.mousePosition;
 			dir -= new Vector2 (Screen.width / 2f, Screen.height / 2f);
 			return dir.normalized;
 		}
@@ -430,7 +430,7 @@ namespace ZaldaTix.RollyBalls {
 			// Clear active level stuff
 			this.isLevelActive = false;
             // After the last level in the list, play wraps back to the first.
-            this.activeLevelIndex = ++this.activeLevelIndex % this.levelInfos.Count;
+            this.activeLevelIndex = (this.activeLevelIndex + 1) % this.levelInfos.Count;
 
             this.activeLevelObjIndex = 0;
 			this.numBallsOut = 0;
@@ -477,8 +477,7 @@ namespace ZaldaTix.RollyBalls {
 		#region ChangeSkybox
 		private void ChangeMySkybox()
 		{
-			int ran = Random.Range(0, skyboxes.Length);
-			RenderSettings.skybox = skyboxes[ran];
+			RenderSettings.skybox = skyboxes[Random.Range(0, skyboxes.Length)];
 		}
 		#endregion
         
@@ -572,7 +571,7 @@ namespace ZaldaTix.RollyBalls {
 			this.activeLevelContainer = new GameObject ("level-container");
 			// Puts the active object at world y 0, where the transition in Update leaves it. Object i
 			// sits at local -i * space, so its world y is (objectIndex - i) * space.
-			this.activeLevelContainer.transform.position = new Vector3 (0, (activeObjectIndex * this.spaceBetweenLevelObjects), 0);
+			this.activeLevelContainer.transform.position = new Vector3 (0, activeObjectIndex * this.spaceBetweenLevelObjects, 0);
 
 			// Create the cylinder object
 			GameObject cylinderContainer = GameObject.Instantiate (this.cylinderPrefab, this.activeLevelContainer.transform, false);
@@ -1098,7 +1097,7 @@ namespace ZaldaTix.RollyBalls {
 			int vertsIndex = vertices.Count - 1;
 			Vector3 n = CalcNormal(c1, c2, c4);
 
-			AddVertices (vertices, new Vector3 (c1.x, c1.y, c1.z), new Vector3 (c2.x, c2.y, c2.z), new Vector3 (c3.x, c3.y, c3.z), new Vector3 (c4.x, c4.y, c4.z));
+			AddVertices (vertices, c1, c2, c3, c4);
 			AddNormals (normals, n, n, n, n);
 			AddTriangle (triangles, vertsIndex+1, vertsIndex+2, vertsIndex+4);
 			AddTriangle (triangles, vertsIndex+2, vertsIndex+3, vertsIndex+4);
