@@ -242,10 +242,10 @@ namespace ZaldaTix.RollyBalls {
 				float positionY = Mathf.Lerp (from, to, this.timer / animationTimeMax);
 				this.activeLevelContainer.transform.position = new Vector3 (0, positionY, 0);
 
-				Transform from2 = this.activeLevelObjs[this.fromObjIndex].mainLevelObject.transform;
-				Transform to2 = this.activeLevelObjs[this.toObjIndex].mainLevelObject.transform;
-				from2.localEulerAngles = new Vector3 (Mathf.Lerp (0, -90, this.timer / animationTimeMax), from2.localEulerAngles.y, from2.localEulerAngles.z);
-				to2.localEulerAngles = new Vector3 (Mathf.Lerp (90, 0, this.timer / animationTimeMax), to2.localEulerAngles.y, to2.localEulerAngles.z);
+				Transform fromTransform = this.activeLevelObjs[this.fromObjIndex].mainLevelObject.transform;
+				Transform toTransform = this.activeLevelObjs[this.toObjIndex].mainLevelObject.transform;
+				fromTransform.localEulerAngles = new Vector3 (Mathf.Lerp (0, -90, this.timer / animationTimeMax), fromTransform.localEulerAngles.y, fromTransform.localEulerAngles.z);
+				toTransform.localEulerAngles = new Vector3 (Mathf.Lerp (90, 0, this.timer / animationTimeMax), toTransform.localEulerAngles.y, toTransform.localEulerAngles.z);
 			} else if (this.isLevelActive) {
 				if (Input.GetMouseButtonDown (0)) {
 					this.lastMouseDir = GetMouseVector ();
@@ -707,10 +707,10 @@ namespace ZaldaTix.RollyBalls {
 					float angle = j * sectionAngle;
 
 					// Create a smooth piece of wall by splitting in to straight pieces to form a curve
-					float sectionAngle2 = sectionAngle / this.circleSmoothness;
+					float pieceAngle = sectionAngle / this.circleSmoothness;
 					for (float i = 1; i < this.circleSmoothness + 1; i++) {
-						float anglei = angle + (i * sectionAngle2);
-						float anglei1 = angle + ((i - 1) * sectionAngle2);
+						float anglei = angle + (i * pieceAngle);
+						float anglei1 = angle + ((i - 1) * pieceAngle);
 
 						Vector3 direction1 = new Vector3 (0, 1, 0);
 						Vector3 direction2 = new Vector3 (0, 1, 0);
