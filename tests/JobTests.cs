@@ -7,7 +7,7 @@ namespace ZaldaTix.RollyBalls.Tests {
 	using ZaldaTix.RollyBalls.Host;
 
 	/// <summary>
-	/// One test a job of ../shared/JOBS.md, played through the host.
+	/// One test for each thing the game does, played through the host.
 	/// </summary>
 	public class JobTests {
 

@@ -5,7 +5,7 @@ namespace ZaldaTix.RollyBalls.Tests {
 	using ZaldaTix.RollyBalls.Host;
 
 	/// <summary>
-	/// The rules that the jobs rest on.
+	/// The rules that play rests on.
 	/// </summary>
 	public class RuleTests {
 
